@@ -62,6 +62,7 @@ namespace Cyvanor
         NEAR_FRONT,
         PARTICLES,
         TEMPORARY,
+        NONE,
     }
 
     public enum ImageEffectType

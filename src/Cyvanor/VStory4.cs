@@ -58,7 +58,7 @@ namespace Cyvanor {
         // Only the title and sheets are written. Id, Resources and SpeakerNames are not.
         hash.Add(TITLE_KEY, Title);
 
-        var sheet = new List<Dictionary<string, object>>();
+        var sheet = new List<object>();
         foreach(var child in Sheets.Values) {
           var item = child.ToHash();
           if(item != null)
