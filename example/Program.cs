@@ -41,7 +41,7 @@ movies.Initialize();
 var player = new Player();
 player.SetConfig(config);
 player.Load(story);
-var errors = Log.Singleton().Error.Length;
+var errors = 0;
 Show();
 
 string line;
@@ -124,6 +124,6 @@ void Show() {
   }
   var error = Log.Singleton().Error;
   if(error.Length > errors)
-    Console.Write("log: " + error.Substring(errors));
+    Console.WriteLine("log: " + error.Substring(errors).Trim());
   errors = error.Length;
 }
