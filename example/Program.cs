@@ -102,6 +102,8 @@ return 0;
 // Shows what a screen would.
 void Show() {
   Console.WriteLine("-- " + player.CurrentPointerString + " " + player.Status);
+  if(player.NeedToClean)
+    Console.WriteLine("(screen cleared)");
   if(player.CurrentText != null)
     Console.WriteLine(player.CurrentText.Speaker + ": " + player.CurrentText.Message);
   for(var i = 0; i < player.CurrentImages.Length; i++) {

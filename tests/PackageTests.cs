@@ -37,6 +37,20 @@ public class PackageTests {
     var loader = new Loader();
     AssertSameStory(story, loader.TryLoad(path));
     Assert.Equal(Loader.HeaderType.JSON, loader.Header);
+
+    // A read-only file loads too; root is refused writing only to an immutable file.
+    void Chattr(string flag) {
+      if(System.Environment.UserName == "root")
+        System.Diagnostics.Process.Start("chattr", new[] { flag, path }).WaitForExit();
+    }
+    File.SetUnixFileMode(path, UnixFileMode.UserRead);
+    Chattr("+i");
+    try {
+      Assert.NotNull(new Loader().TryLoad(path));
+    }
+    finally {
+      Chattr("-i");
+    }
   }
 
   [Fact]

@@ -63,9 +63,11 @@ public class PlayerTests {
     Assert.True(player.Next());
     Assert.Equal("Bob", player.CurrentText.Speaker);
     Assert.Null(player.CurrentImages[(int)FarType.BASE_C]);
+    Assert.False(player.NeedToClean);
 
     // Back shows copies of the text and images, without sounds.
     Assert.True(player.Back());
+    Assert.True(player.NeedToClean);
     Assert.NotSame(first, player.CurrentText);
     Assert.Equal("Hi Ken Sato", player.CurrentText.Message);
     Assert.Equal("face.png", player.CurrentImages[(int)FarType.BASE_C].Name);
@@ -79,6 +81,8 @@ public class PlayerTests {
     Assert.Equal("Y", player.CurrentText.Message);
     Assert.True(player.Next());
     Assert.Equal("3", player.CurrentText.Message);
+    // A new sheet tells the view to clean.
+    Assert.True(player.NeedToClean);
     Assert.True(player.Next());
     Assert.Equal("4", player.CurrentText.Message);
     Assert.False(player.Next());
@@ -105,6 +109,17 @@ public class PlayerTests {
 
     player.JumpToSheet(3);
     Assert.Equal("3", player.CurrentText.Message);
+  }
+
+  [Fact]
+  public void ChoiceLeadingToAnotherChoiceWaitsForIt() {
+    var player = Start(VStory4.Parse((Dictionary<string, object>)MiniJson.Deserialize(
+      Json.Replace(@"""tosheet"": 2, ""tolabel"": ""y""", @"""tosheet"": 1, ""tolabel"": ""c"""))));
+    player.JumpToLabel(new ActJump { ToSheet = 1, ToLabel = "c" });
+    player.SelectChoice(1);
+    Assert.StartsWith("1.c", player.CurrentPointerString);
+    Assert.NotNull(player.CurrentSelector);
+    Assert.False(player.Next());
   }
 
   [Fact]

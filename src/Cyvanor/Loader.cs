@@ -63,7 +63,7 @@ namespace Cyvanor {
     public VStory4 TryLoad(string path) {
       FileStream stream = null;
       try {
-        stream = new FileStream(path, FileMode.Open);
+        stream = new FileStream(path, FileMode.Open, FileAccess.Read);
         return TryLoad(stream);
       }
       catch(Exception e) {

@@ -126,8 +126,6 @@ namespace Cyvanor {
       CurrentCamera   = null;
       CurrentText     = null;
       CurrentMovie    = null;
-
-      NeedToClean     = false;
     }
 
     /// <summary>
@@ -146,6 +144,8 @@ namespace Cyvanor {
           Status == StatusType.Finished)
           return false;
 
+        // Reset at each step. SeekSheet and Back set it and ClearUnits leaves it, so the view sees it.
+        NeedToClean = false;
         // Moving within history needs no pull. A pull at the end of a sheet moves to the next
         // sheet, where SeekLabel adds the piece itself, so the count is checked again below.
         _HistoryUnitIndex++;
@@ -479,6 +479,8 @@ namespace Cyvanor {
 			  jump.ToSheet = choice.ToSheet;
 			  jump.ToLabel = choice.ToLabel;
 
+			  // Released before the jump, so a selector in the target piece stays pending.
+			  CurrentSelector = null;
 			  // A jump to another sheet rebuilds EndJump in SeekSheet, so the override below must
 			  // come after it.
 			  JumpToLabel(jump);
@@ -491,11 +493,9 @@ namespace Cyvanor {
         Log.Singleton().Error = "Player.SelectChoice(): " + e.Message + "@ " + e.StackTrace;
         Status = StatusType.Error;
         CurrentSheet = null;
-			}
-      finally {
 			  ///引用ポインタを開放する
 			  CurrentSelector = null;
-      }
+			}
     }
 
     /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Melvemex {
   public class Log {
-    static Log _Instance;
+    static Log _Instance = new Log();
     /// <summary>
     /// Info keeps at most 32 entries, and the oldest are dropped first.
     /// </summary>
