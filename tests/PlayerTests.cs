@@ -112,14 +112,21 @@ public class PlayerTests {
   }
 
   [Fact]
-  public void ChoiceLeadingToAnotherChoiceWaitsForIt() {
-    var player = Start(VStory4.Parse((Dictionary<string, object>)MiniJson.Deserialize(
-      Json.Replace(@"""tosheet"": 2, ""tolabel"": ""y""", @"""tosheet"": 1, ""tolabel"": ""c"""))));
+  public void ChoiceLeadingToAnotherChoiceOrToAnEndWaitsOrKeepsItInHistory() {
+    var player = Start(VStory4.Parse((Dictionary<string, object>)MiniJson.Deserialize(Json
+      .Replace(@"""tosheet"": 2, ""tolabel"": ""y""", @"""tosheet"": 1, ""tolabel"": ""c""")
+      .Replace(@"""tolabel"": ""x""", @"""tolabel"": ""end"""))));
     player.JumpToLabel(new ActJump { ToSheet = 1, ToLabel = "c" });
     player.SelectChoice(1);
     Assert.StartsWith("1.c", player.CurrentPointerString);
     Assert.NotNull(player.CurrentSelector);
     Assert.False(player.Next());
+
+    // The chosen piece ends its sheet with a jump, and both pieces stay in the history.
+    player.SelectChoice(0);
+    Assert.Equal("3", player.CurrentText.Message);
+    Assert.Equal(new[] { "Ann\nHi Ken Sato", "\nE", "\n3" },
+      player.History.ConvertAll(h => h.Replace(System.Environment.NewLine, "\n")));
   }
 
   [Fact]

@@ -391,12 +391,13 @@ namespace Cyvanor {
       if(_HeadPointer == null)
         return;
 
+      // History grows across sheets, and the index moves to the new last entry. It is added
+      // before the replay, as a jump in the piece moves the head on.
+      _HistoryUnits.Add(_HeadPointer);
+      _HistoryUnitIndex = _HistoryUnits.Count - 1;
       ClearUnits();
       RetrieveBlock(_HeadPointer.GetParent() as ArticleBlock, PlayType.ForwardNew);
       RetrieveBlock(_HeadPointer, PlayType.ForwardNew);
-      // History grows across sheets, and the index moves to the new last entry.
-      _HistoryUnits.Add(_HeadPointer);
-      _HistoryUnitIndex = _HistoryUnits.Count - 1;
     }
 
     /// <summary>
