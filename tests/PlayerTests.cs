@@ -34,8 +34,8 @@ public class PlayerTests {
     {""type"": ""Sheet"", ""number"": 4, ""units"": [{""type"": ""ArticleBlock"", ""units"": [
       {""type"": ""ArticlePiece"", ""label"": ""four"", ""units"": [{""type"": ""ArticleText"", ""message"": ""4""}]}]}]}]}";
 
-  internal static VStory4 Story() {
-    return VStory4.Parse((Dictionary<string, object>)MiniJson.Deserialize(Json));
+  internal static VStory4 Story(string json = Json) {
+    return VStory4.Parse((Dictionary<string, object>)MiniJson.Deserialize(json));
   }
 
   static Player Start(VStory4 story) {
@@ -113,9 +113,9 @@ public class PlayerTests {
 
   [Fact]
   public void ChoiceLeadingToAnotherChoiceOrToAnEndWaitsOrKeepsItInHistory() {
-    var player = Start(VStory4.Parse((Dictionary<string, object>)MiniJson.Deserialize(Json
+    var player = Start(Story(Json
       .Replace(@"""tosheet"": 2, ""tolabel"": ""y""", @"""tosheet"": 1, ""tolabel"": ""c""")
-      .Replace(@"""tolabel"": ""x""", @"""tolabel"": ""end"""))));
+      .Replace(@"""tolabel"": ""x""", @"""tolabel"": ""end""")));
     player.JumpToLabel(new ActJump { ToSheet = 1, ToLabel = "c" });
     player.SelectChoice(1);
     Assert.StartsWith("1.c", player.CurrentPointerString);
