@@ -156,7 +156,7 @@ public class PlayerTests {
   public void StoryWithoutTitleOrSheetsOrWithUnknownUnitIsNull() {
     Assert.Null(VStory4.Parse(new Dictionary<string, object> { { "sheets", new List<object>() } }));
     Assert.Null(VStory4.Parse(new Dictionary<string, object> { { "title", "T" } }));
-    Assert.Null(VStory4.Parse((Dictionary<string, object>)MiniJson.Deserialize(Json.Replace("ArticleCamera", "Loader"))));
+    Assert.Null(Story(Json.Replace("ArticleCamera", "Loader")));
   }
 
   [Fact]
