@@ -254,20 +254,20 @@ namespace Cyvanor {
         // バックプレイのデータの場合は、最初から戻した状態のものを保持する
         if(play == PlayType.BackwardPlayed) {
           // 対応
-          if(u as ArticleText is ArticleText) {
+          if(u is ArticleText) {
             // Going back shows a copy, so the shared text unit is not changed. Only text and
             // images are restored. Sound, camera, movie, selector and jumps are skipped.
             var ctext    = u as ArticleText;
             CurrentText  = ctext.Clone();
           }
           // 対応
-          else if(u as ArticleImage is ArticleImage) {
+          else if(u is ArticleImage) {
             var image = u as ArticleImage;
 
             // Each ActFix gets its own image copy carrying that ActFix, placed in the slot of its
             // Far.
             foreach(var artu in image.Units) {
-              if(artu as ActFix is ActFix) {
+              if(artu is ActFix) {
                 var art = image.Clone();
                 art.UnitsAdd(((ActFix)artu).Clone());
                 CurrentImages[(int)((ActFix)artu).Far] = art;
@@ -278,21 +278,21 @@ namespace Cyvanor {
         // 前送りの場合は順派で代入する
         else if(play == PlayType.ForwardNew || play == PlayType.ForwardPlayed) {
           // 対応
-          if(u as ArticleText is ArticleText) {
+          if(u is ArticleText) {
             CurrentText = u as ArticleText;
           }
           // 対応
-          else if(u as ArticleImage is ArticleImage) {
+          else if(u is ArticleImage) {
             var image = u as ArticleImage;
 
             foreach(var artu in image.Units) {
-              if(artu as ActFix is ActFix)
+              if(artu is ActFix)
                 CurrentImages[(int)((ActFix)artu).Far] = image;
-              if(artu as ActParticles is ActParticles)
+              if(artu is ActParticles)
                 ParticlesImage = image;
             }
           }
-          else if(u as ArticleSound is ArticleSound) {
+          else if(u is ArticleSound) {
             var sound = u as ArticleSound;
             // A sound with a Far other than NONE goes to the sub channel. Any other sound replaces
             // the main one.
@@ -302,21 +302,21 @@ namespace Cyvanor {
             else
               BgmMainSound = sound;
           }
-          else if(u as ArticleCamera is ArticleCamera) {
+          else if(u is ArticleCamera) {
             CurrentCamera = u as ArticleCamera;
           }
-          else if(u as ArticleMovie is ArticleMovie) {
+          else if(u is ArticleMovie) {
             CurrentMovie = u as ArticleMovie;
           }
 
           // 選択肢は前送りの時に対応する
-          if(u as ArticleSelector is ArticleSelector) {
+          if(u is ArticleSelector) {
             // Tested outside the else-if chain above. Once set, it blocks Next and Back until
             // SelectChoice.
             CurrentSelector = u as ArticleSelector;
           }
           // 選択肢の意味合いを持っている性質上、書き換えは新規を除き異なる生成をする
-          else if(u as ActJump is ActJump && play == PlayType.ForwardNew) {
+          else if(u is ActJump && play == PlayType.ForwardNew) {
             var jump = u as ActJump;
             // An END jump is merged with EndJump, which points to the next sheet unless a choice
             // set ToNextSheet.
@@ -547,7 +547,7 @@ namespace Cyvanor {
         if(block == null)
           continue;
           
-        if(block as ArticlePiece is ArticlePiece) {
+        if(block is ArticlePiece) {
           var piece = block as ArticlePiece;
           // A null label returns the first piece found, depth first.
           if(label == null || label == piece.Label)
