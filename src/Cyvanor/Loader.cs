@@ -175,9 +175,9 @@ namespace Cyvanor {
     /// XML情報を取得する.
     /// </summary>
     private VStory4 RetrieveXml(string content) {
-      var adater = new Adapter();
-      if(adater.LoadXml(content))
-        return adater.Story;
+      var adapter = new Adapter();
+      if(adapter.LoadXml(content))
+        return adapter.Story;
 
       return null;
     }
