@@ -41,7 +41,3 @@ namespace UnityEngine {
     }
   }
 }
-
-// Stand-in for Unity's UI namespace: declared, with nothing in it, so that `using UnityEngine.UI;`
-// compiles.
-namespace UnityEngine.UI { }
