@@ -29,7 +29,7 @@ namespace Cyvanor {
       get {
         var result = new List<string>();
         foreach(var i in _HistoryUnits) {
-          var pText = i.Search<ArticleText>() as ArticleText;
+          var pText = i.Search<ArticleText>();
           if(pText != null) {
             if(!string.IsNullOrEmpty(pText.Message))
               result.Add(pText.Speaker + System.Environment.NewLine + pText.Message);
@@ -227,7 +227,7 @@ namespace Cyvanor {
     private void PullNextPiece() {
       // At the end of a sheet, move to the next sheet number. If that sheet is missing, SeekSheet
       // marks the story Finished.
-      _HeadPointer = _HeadPointer.GetNext() as ArticlePiece;
+      _HeadPointer = _HeadPointer.GetNext();
       if(_HeadPointer == null) {
         JumpToSheet(CurrentSheet.Number + 1);
         return;
@@ -296,7 +296,7 @@ namespace Cyvanor {
             var sound = u as ArticleSound;
             // A sound with a Far other than NONE goes to the sub channel. Any other sound replaces
             // the main one.
-            var far = sound.Search<ActFar>() as ActFar;
+            var far = sound.Search<ActFar>();
             if(far != null && far.Far != FarType.NONE)
               BgmSubSound = sound;
             else
