@@ -57,10 +57,6 @@ namespace Melvemex {
     static Log() {}
 
     public static Log Singleton() {
-      if (_Instance == null) {
-      _Instance = new Log();
-      }
-
       return _Instance;
     }
   }
